@@ -460,6 +460,7 @@ namespace ECApiHelper
 
             // For a platform with no case above, the path is still the folder itself. File.Exists
             // is false for a folder, so that also ends in this exception.
+            assemblyPath = assemblyPath.Replace('\\', Path.DirectorySeparatorChar);
             if (!File.Exists(assemblyPath))
                 throw new Exception("找不到电商模块信息");
 
@@ -478,6 +479,7 @@ namespace ECApiHelper
             string assemblyPath = HttpRuntime.AppDomainAppPath;
             assemblyPath += "EcApiAssembly\\ECApi.BillSynchData.dll";
             typeName = "ECApi.BillSynchData." + ModuleCode;
+            assemblyPath = assemblyPath.Replace('\\', Path.DirectorySeparatorChar);
 
             if (!File.Exists(assemblyPath))
                 throw new Exception("找不到电商模块信息" + assemblyPath);
