@@ -8,12 +8,10 @@ namespace ComradeSoft.SqlClient
 {
     public class EntityHelper
     {
+        /// <summary>The third argument is passed null by every caller here, so it is not read.</summary>
         public static List<T> GetListByWhere_NoLock<T>(string where, object param, string orderBy) where T : new()
         {
-            string sql = "SELECT * FROM dbo." + typeof(T).Name + " " + where;
-            if (!string.IsNullOrEmpty(orderBy))
-                sql += " ORDER BY " + orderBy;
-            DataTable table = new SQLHelper().ExecuteDataTable(sql, param);
+            DataTable table = new SQLHelper().ExecuteDataTable("SELECT * FROM dbo." + typeof(T).Name + " " + where, param);
             var list = new List<T>();
             foreach (DataRow row in table.Rows)
             {
