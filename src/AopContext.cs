@@ -5,6 +5,7 @@ using ECApi.Base.SqlEntity;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Web;
@@ -13,8 +14,8 @@ namespace ECApiHelper
 {
     /// <summary>
     /// Static entry points between the ERP and the platform plug-ins. Every call reads the plug-in
-    /// file and loads it again, so there is no per-call state in this class. Each load adds another
-    /// copy of the assembly to the app domain.
+    /// file; a file is loaded as a new assembly only when its bytes differ from the copy already
+    /// loaded.
     /// </summary>
     public class AopContext
     {
@@ -53,10 +54,8 @@ namespace ECApiHelper
             }
 
             //判断API单据设置
-            sqlStr = "SELECT IsSynch FROM GYAPIBillSynch WHERE BranchId='" + downloadData.BranchId.ToString() + "' AND ModularId = @ModularId";
-            // Unlike the upload check, this query does not filter on SynchPlatform, so any enabled
-            // row for the branch and module lets every platform download.
-            isCheck = helper.ExecuteScalar_Bool(sqlStr, new { ModularId = downloadData.ModuleCode ?? "" });
+            sqlStr = "SELECT IsSynch FROM GYAPIBillSynch WHERE BranchId='" + downloadData.BranchId.ToString() + "' AND ModularId = @ModularId AND SynchPlatform = @SynchPlatform";
+            isCheck = helper.ExecuteScalar_Bool(sqlStr, new { ModularId = downloadData.ModuleCode ?? "", SynchPlatform = downloadData.PlatformType.ToString() });
             if (!isCheck)
             {
                 result.IsSuccess = false;
@@ -80,7 +79,7 @@ namespace ECApiHelper
                     fileBinaryInfo.Close();
                     fileStream.Close();
 
-                    Assembly assembly = Assembly.Load(bs);
+                    Assembly assembly = LoadAssembly(assemblyPath, bs);
                     // The type name is matched ignoring case. If the type is not found, dll is
                     // null and the result is returned as constructed. If the type does not
                     // implement ISynch, the cast throws into the catch.
@@ -136,8 +135,8 @@ namespace ECApiHelper
             }
 
             //判断API单据设置
-            sqlStr = "SELECT IsSynch FROM GYAPIBillSynch WHERE BranchId='" + downloadData.BranchId.ToString() + "' AND ModularId = @ModularId";
-            isCheck = helper.ExecuteScalar_Bool(sqlStr, new { ModularId = downloadData.ModuleCode ?? "" });
+            sqlStr = "SELECT IsSynch FROM GYAPIBillSynch WHERE BranchId='" + downloadData.BranchId.ToString() + "' AND ModularId = @ModularId AND SynchPlatform = @SynchPlatform";
+            isCheck = helper.ExecuteScalar_Bool(sqlStr, new { ModularId = downloadData.ModuleCode ?? "", SynchPlatform = downloadData.PlatformType.ToString() });
             if (!isCheck)
             {
                 result.IsSuccess = false;
@@ -157,7 +156,7 @@ namespace ECApiHelper
                     fileBinaryInfo.Close();
                     fileStream.Close();
 
-                    Assembly assembly = Assembly.Load(bs);
+                    Assembly assembly = LoadAssembly(assemblyPath, bs);
                     IQiMenSynch dll = null;
                     // A type that exists but lacks IQiMenSynch fails the cast here and is reported
                     // as success with no error text, so the caller sees "nothing to do" rather
@@ -222,7 +221,7 @@ namespace ECApiHelper
                     fileBinaryInfo.Close();
                     fileStream.Close();
 
-                    Assembly assembly = Assembly.Load(bs);
+                    Assembly assembly = LoadAssembly(assemblyPath, bs);
                     ICreadeDownloadBill dll = (ICreadeDownloadBill)assembly.CreateInstance(typeName, true);
 
                     if (dll != null)
@@ -351,7 +350,7 @@ namespace ECApiHelper
                     fileBinaryInfo.Close();
                     fileStream.Close();
 
-                    Assembly assembly = Assembly.Load(bs);
+                    Assembly assembly = LoadAssembly(assemblyPath, bs);
                     ISynch dll = (ISynch)assembly.CreateInstance(strType, true);
 
                     if (dll != null)
@@ -468,6 +467,29 @@ namespace ECApiHelper
         }
 
         /// <summary>
+        /// Plug-ins loaded so far, by file, with the bytes each was loaded from.
+        /// </summary>
+        private static readonly Dictionary<string, KeyValuePair<byte[], Assembly>> loadedAssemblies = new Dictionary<string, KeyValuePair<byte[], Assembly>>();
+
+        /// <summary>
+        /// Returns the assembly already loaded from this file, and loads it again only when the
+        /// file's bytes have changed, so the app domain holds one copy for each version of a dll.
+        /// </summary>
+        private static Assembly LoadAssembly(string assemblyPath, byte[] bs)
+        {
+            lock (loadedAssemblies)
+            {
+                KeyValuePair<byte[], Assembly> loaded;
+                if (!loadedAssemblies.TryGetValue(assemblyPath, out loaded) || !loaded.Key.SequenceEqual(bs))
+                {
+                    loaded = new KeyValuePair<byte[], Assembly>(bs, Assembly.Load(bs));
+                    loadedAssemblies[assemblyPath] = loaded;
+                }
+                return loaded.Value;
+            }
+        }
+
+        /// <summary>
         /// Builds the upload payload from the shared BillSynchData plug-in, whose type name is the
         /// module code. Returns null when that type does not exist, and throws when the file is
         /// missing.
@@ -491,7 +513,7 @@ namespace ECApiHelper
                 fileBinaryInfo.Close();
                 fileStream.Close();
 
-                Assembly assembly = Assembly.Load(bs);
+                Assembly assembly = LoadAssembly(assemblyPath, bs);
                 IBillSynchData dll = (IBillSynchData)assembly.CreateInstance(typeName, true);
 
                 if (dll != null)
@@ -512,8 +534,8 @@ namespace ECApiHelper
             int GyApiTypeControl = ECApiUtils.GetOptionIntByBranchId("_GyApiTypeControl", BranchId);
             var list = EntityHelper.GetListByWhere_NoLock<GYAPIBillSynch>("WHERE BranchId = @BranchId AND ModularId = @ModuleId AND IsSynch = 1 AND IsUpload = 1",
                 new { BranchId = BranchId, ModuleId = ModuleId }, null);
-            // One dictionary is shared by every platform in the loop. Keys already present,
-            // whether from the caller or an earlier platform, are kept rather than overwritten.
+            // One dictionary is shared by every platform in the loop. SynchPlatform is set to each
+            // platform in turn; other keys already present, such as the caller's, are kept.
             if (dicWhere == null)
                 dicWhere = new Dictionary<string, string>();
 
@@ -527,8 +549,7 @@ namespace ECApiHelper
                     }
                     else
                     {
-                        if (!dicWhere.ContainsKey("SynchPlatform"))
-                            dicWhere.Add("SynchPlatform", synchBill.SynchPlatform.ToString());
+                        dicWhere["SynchPlatform"] = synchBill.SynchPlatform.ToString();
                         if (!dicWhere.ContainsKey("BranchId"))
                             dicWhere.Add("BranchId", BranchId.ToString());
                         var data = GetSynchData(ModuleId, ItemNo, dicWhere);
@@ -574,8 +595,7 @@ namespace ECApiHelper
                     }
                     else
                     {
-                        if (!dicWhere.ContainsKey("SynchPlatform"))
-                            dicWhere.Add("SynchPlatform", synchBill.SynchPlatform.ToString());
+                        dicWhere["SynchPlatform"] = synchBill.SynchPlatform.ToString();
                         if (!dicWhere.ContainsKey("BranchId"))
                             dicWhere.Add("BranchId", BranchId.ToString());
                         var data = GetSynchData(ModuleId, ItemNo, dicWhere);

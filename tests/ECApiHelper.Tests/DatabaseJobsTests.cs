@@ -52,11 +52,8 @@ namespace ECApiHelper.Tests
             Sql("INSERT INTO GYAPISetting (BranchId, IsSynch) VALUES (@Branch, 0)", new { Branch });
             AssertRefused("请检查电商API参数设置信息，当前同步已关闭", download, upload);
 
-            // The module is on for another platform: downloads go ahead, uploads to 聚水潭 stay off.
+            // The module is on for another platform only: 聚水潭 stays off.
             Enable("ECTradeBill", "淘宝");
-            Assert.True(AopContext.DownloadData(download).IsSuccess);
-            Assert.Equal("请检查电商API单据设置信息，当前同步已关闭", AopContext.UploadData(upload).errorDesc);
-            Sql("DELETE FROM GYAPIBillSynch");
             AssertRefused("请检查电商API单据设置信息，当前同步已关闭", download, upload);
 
             Sql("DROP TABLE GYAPISetting");
@@ -66,7 +63,7 @@ namespace ECApiHelper.Tests
 
         private static void AssertRefused(string message, SynchDownload download, SynchUpload upload)
         {
-            foreach (var result in new[] { AopContext.DownloadData(download), AopContext.UploadData(upload) })
+            foreach (var result in new[] { AopContext.DownloadData(download), AopContext.QimenDownloadData(download), AopContext.UploadData(upload) })
             {
                 Assert.False(result.IsSuccess);
                 Assert.Equal(message, result.errorDesc);

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using ECApi.Base;
 using Xunit;
@@ -26,6 +29,18 @@ namespace ECApiHelper.Tests
             SynchResult missing = AopContext.SynchBill_Tb("ECTradeBill", "T404", Branch);
             Assert.False(missing.IsSuccess);
             Assert.Equal("0|", BillLog("ECTradeBill", "T404"));
+        }
+
+        [Fact]
+        public void SynchBillTbBuildsEachPayloadForItsOwnPlatform()
+        {
+            Enable("ECTradeBill", "淘宝");
+            Enable("ECTradeBill", "聚水潭");
+            Sql("INSERT INTO ECTrade (TradeId, Status) VALUES ('T1', 'WAIT_SELLER_SEND_GOODS')");
+            var dicWhere = new Dictionary<string, string>();
+
+            Assert.Equal("聚水潭-上传成功", AopContext.SynchBill_Tb("ECTradeBill", "T1", Branch, dicWhere).errorDesc);
+            Assert.Equal("聚水潭", dicWhere["SynchPlatform"]);
         }
 
         [Fact]
@@ -78,7 +93,12 @@ namespace ECApiHelper.Tests
             SynchResult result = AopContext.DownloadData(download);
             Assert.True(result.IsSuccess);
             Assert.Equal("聚水潭-下载完成:TradeDeliverys,分支1", result.errorDesc);
+            // A second call reuses the loaded plug-in rather than loading another copy.
+            int copies = AppDomain.CurrentDomain.GetAssemblies().Count(a => a.GetName().Name == "ECApi.Jst");
+            AopContext.DownloadData(download);
+            Assert.Equal(copies, AppDomain.CurrentDomain.GetAssemblies().Count(a => a.GetName().Name == "ECApi.Jst"));
 
+            Enable("TradeDeliverys", "淘宝");
             download.PlatformType = EcPlatformType.淘宝;
             result = AopContext.DownloadData(download);
             Assert.False(result.IsSuccess);
