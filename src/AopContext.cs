@@ -234,8 +234,6 @@ namespace ECApiHelper
             }
             catch (Exception ex)
             {
-                // Kept for inspection only; the result below uses ex.Message directly.
-                string message = ex.Message;
                 Log.Instance.WriteLog("数据同步-[" + billData.ModuleCode + "]-[" + billData.BillId + "]" + billData.PlatformType, ex);
                 result.IsSuccess = false;
                 result.errorDesc = billData.PlatformType + "-" + ex.Message;
