@@ -547,7 +547,7 @@ namespace ECApiHelper
                     }
                     else
                     {
-                        dicWhere["SynchPlatform"] = synchBill.SynchPlatform.ToString();
+                        dicWhere["SynchPlatform"] = synchBill.SynchPlatform;
                         if (!dicWhere.ContainsKey("BranchId"))
                             dicWhere.Add("BranchId", BranchId.ToString());
                         var data = GetSynchData(ModuleId, ItemNo, dicWhere);
@@ -593,7 +593,7 @@ namespace ECApiHelper
                     }
                     else
                     {
-                        dicWhere["SynchPlatform"] = synchBill.SynchPlatform.ToString();
+                        dicWhere["SynchPlatform"] = synchBill.SynchPlatform;
                         if (!dicWhere.ContainsKey("BranchId"))
                             dicWhere.Add("BranchId", BranchId.ToString());
                         var data = GetSynchData(ModuleId, ItemNo, dicWhere);
