@@ -304,10 +304,10 @@ namespace ECApiHelper
                     }
                     else
                     {
-                        string refundStauts = helper.ExecuteScalar_String("SELECT Status FROM dbo.ECReturn WHERE ReturnId=@ReturnId", new { ReturnId = uploadData.BillId });
+                        string refundStatus = helper.ExecuteScalar_String("SELECT Status FROM dbo.ECReturn WHERE ReturnId=@ReturnId", new { ReturnId = uploadData.BillId });
                         // Refunds that are refused or only raised are not sent. Any other status,
                         // including no row (null), continues to upload.
-                        if (refundStauts == "拒绝申请" || refundStauts == "已发起")
+                        if (refundStatus == "拒绝申请" || refundStatus == "已发起")
                         {
                             result.IsSuccess = true;
                             result.errorDesc = "单据未同意，跳过";
